@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityModManagerNet;
 using Xunit;
@@ -14,15 +15,14 @@ namespace Challenge.Tests
     public static class Host
     {
         public static readonly string modPath = Path.Combine(Path.GetTempPath(), "challenge-" + Path.GetRandomFileName());
-        public static readonly UnityModManager.ModEntry modEntry = LoadMod();
+        public static readonly UnityModManager.ModEntry modEntry;
 
-        private static UnityModManager.ModEntry LoadMod()
+        static Host()
         {
             Directory.CreateDirectory(modPath);
-            var entry = new UnityModManager.ModEntry(new UnityModManager.ModInfo { Id = "Challenge" }, modPath);
-            Main.Load(entry);
-            entry.OnToggle(entry, true);
-            return entry;
+            modEntry = new UnityModManager.ModEntry(new UnityModManager.ModInfo { Id = "Challenge" }, modPath);
+            Main.Load(modEntry);
+            modEntry.OnToggle(modEntry, true);
         }
 
         public static void NewGame(bool on = true)
@@ -42,6 +42,43 @@ namespace Challenge.Tests
             StartBattle.instance = new StartBattle { battleLoseTyp = 50 };
             WorldMapSystem.instance = new WorldMapSystem();
             MassageWindow.instance = new MassageWindow();
+        }
+
+        // A boss preset as the game's data holds it: fields 1101 to 1111 and 92 to 98 at 150 but
+        // 1102 at 90, gear in slots 301, 304 and 305, and items 501 (made new) and 502 (kept).
+        public static void AddBoss(int id)
+        {
+            var row = new Dictionary<int, string> { { 8, "1" }, { 906, "skills" }, { 201, "501&2|502&1" }, { 81, "10" }, { 82, "20" }, { 32, "5" }, { 33, "6" } };
+            for (int key = 1101; key <= 1111; key++)
+            {
+                row[key] = "150";
+            }
+            for (int key = 92; key <= 98; key++)
+            {
+                row[key] = "150";
+            }
+            for (int key = 301; key <= 312; key++)
+            {
+                row[key] = "0";
+            }
+            row[1102] = "90";
+            row[301] = "700";
+            row[304] = "600";
+            row[305] = "600";
+            DateFile.instance.presetActorDate[id] = row;
+            DateFile.instance.presetitemDate[501] = new Dictionary<int, string> { { 6, "0" } };
+            DateFile.instance.presetitemDate[502] = new Dictionary<int, string> { { 6, "1" } };
+            DateFile.instance.presetitemDate[605] = new Dictionary<int, string> { { 71, "7" } };
+            DateFile.instance.presetitemDate[700] = new Dictionary<int, string>();
+            for (int index = 0; index < 3; index++)
+            {
+                DateFile.instance.enemyRandDate[9001 + index] = new Dictionary<int, string> { { 3, "4" }, { 6, "7" } };
+            }
+        }
+
+        public static void SetBattleField(string name, object value)
+        {
+            typeof(BattleSystem).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(BattleSystem.instance, value);
         }
     }
 }
