@@ -233,13 +233,13 @@ namespace Challenge
                 int otherIndex = ((!isActor) ? ((BattleSystem.instance.otherEnemyIndex == -1) ? 0 : BattleSystem.instance.otherEnemyIndex) : ((BattleSystem.instance.otherActorIndex == -1) ? 0 : BattleSystem.instance.otherActorIndex));
                 if (otherIndex == 0 && flag)
                 {
-                    // Both ratios are per battleLoseTyp of the maximum; 100 is the threshold, so
-                    // with battleLoseTyp 50 and MaxHp 1000, Hp 300 gives 15 and Hp 2000 gives 100.
-                    var targetHp = ActorMenu.instance.Hp(deferKey, true) * StartBattle.instance.battleLoseTyp / ActorMenu.instance.MaxHp(deferKey);
-                    var targetSp = ActorMenu.instance.Sp(deferKey, true) * StartBattle.instance.battleLoseTyp / ActorMenu.instance.MaxSp(deferKey);
-                    // When both HP and SP ratios are under 100 nothing is restored; flag is
+                    // Both ratios are percent of the maximum; battleLoseTyp is the loss point, so
+                    // with battleLoseTyp 50 and MaxHp 1000, Hp 300 gives 30 and Hp 500 reaches it.
+                    var targetHp = ActorMenu.instance.Hp(deferKey, true) * 100 / ActorMenu.instance.MaxHp(deferKey);
+                    var targetSp = ActorMenu.instance.Sp(deferKey, true) * 100 / ActorMenu.instance.MaxSp(deferKey);
+                    // When both HP and SP ratios are under the loss point nothing is restored; flag is
                     // already true here, so only the ratio test can return early.
-                    if ((targetHp < 100 && targetSp < 100) || !flag)
+                    if ((targetHp < StartBattle.instance.battleLoseTyp && targetSp < StartBattle.instance.battleLoseTyp) || !flag)
                     {
                         return;
                     }

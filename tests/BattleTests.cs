@@ -103,8 +103,8 @@ namespace Challenge.Tests
             Assert.Equal(new[] { "SetupBattleEndEvent()" }, BattleSystem.instance.calls);
         }
 
-        // Actor 10001 is hit by enemy 20001; with battleLoseTyp 50 and MaxHp 1000, Hp 2000 reaches
-        // the ratio of 100.
+        // Actor 10001 is hit by enemy 20001; with battleLoseTyp 50 and MaxHp 1000, Hp 500 reaches
+        // the loss point.
         private static void HealSetup(int hp)
         {
             Host.NewGame();
@@ -126,7 +126,7 @@ namespace Challenge.Tests
         [Fact]
         public void SlotThreeHealsTheDefender()
         {
-            HealSetup(2000);
+            HealSetup(500);
 
             BattleSystem.instance.SetDamage(true, 10001, 20001, 10);
 
@@ -136,15 +136,19 @@ namespace Challenge.Tests
         [Fact]
         public void SlotThreeHealNeedsTheThresholdTheMainSlotAndNoWeaponCostLead()
         {
-            HealSetup(1999);
+            HealSetup(499);
             Assert.False(Healed());
 
-            HealSetup(2000);
+            HealSetup(0);
+            ActorMenu.instance.sp[10001] = 500;
+            Assert.True(Healed());
+
+            HealSetup(500);
             BattleSystem.instance.otherActorIndex = 1;
             Assert.False(Healed());
 
             // Under effect 30005 the enemy's two uses of its weapon's cost beat the actor's one.
-            HealSetup(2000);
+            HealSetup(500);
             BattleSystem.instance.gongFaFEffects[20001] = new List<int> { 30005 };
             BattleSystem.instance.actorWeaponId = 1;
             BattleSystem.instance.enemyWeaponId = 2;
