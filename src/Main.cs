@@ -59,12 +59,12 @@ namespace Challenge
         {
             // Difficulty lives in the loaded save, so the selector only shows once a main actor
             // exists and outside battle.
-            bool isLoad = DateFile.instance == null || DateFile.instance.actorsDate == null || !DateFile.instance.actorsDate.ContainsKey(DateFile.instance.mianActorId);
+            bool saveNotLoaded = DateFile.instance == null || DateFile.instance.actorsDate == null || !DateFile.instance.actorsDate.ContainsKey(DateFile.instance.mianActorId);
  
             settings.on = GUILayout.Toggle(settings.on, "开启试炼之地");
             settings.changeSkill = GUILayout.Toggle(settings.changeSkill, "允许中途使用道具更换装备功法");
             settings.fix = GUILayout.Toggle(settings.fix, "修复功法逆·乱针错穴");
-            if (!isLoad && !inbattle)
+            if (!saveNotLoaded && !inbattle)
             {
                 GUILayout.BeginHorizontal();
                 GUILayout.Label("战斗难度：");
@@ -73,7 +73,7 @@ namespace Challenge
             }
             else
             {
-                if (isLoad)
+                if (saveNotLoaded)
                 {
                     GUILayout.Label("存档未载入!");
                 }
