@@ -291,9 +291,9 @@ namespace Challenge
                 Main.boss.Add(1386);
                 Main.boss.Add(1382);
                 Main.boss.Add(1383);
-                int what = Main.boss[Random.Range(0, Main.boss.Count)];
-                Main.boss.Remove(what);
-                MassageWindow.instance.SetEventWindow(new int[] { 0, -1, what, 0 }, false);
+                int eventId = Main.boss[Random.Range(0, Main.boss.Count)];
+                Main.boss.Remove(eventId);
+                MassageWindow.instance.SetEventWindow(new int[] { 0, -1, eventId, 0 }, false);
                 return false;
             }
             return true;
@@ -463,18 +463,17 @@ namespace Challenge
             // Cleared before any early return so the difficulty selector reopens after every
             // battle.
             Main.inbattle = false;
-            string[] array = DateFile.instance.enemyTeamDate[StartBattle.instance.enemyTeamId][101 + ___battleEndTyp].Split('&');
+            string[] outcome = DateFile.instance.enemyTeamDate[StartBattle.instance.enemyTeamId][101 + ___battleEndTyp].Split('&');
             // Outcome event 1560 is redirected to a per-boss event: 1560 plus the boss id minus
             // 1991, so boss 1994 maps to 1563.
-            if (int.Parse(array[0]) == 1560)
+            if (int.Parse(outcome[0]) == 1560)
             {
                 // Field 8 equal to 1 marks the actor as the preset itself; otherwise field 997
                 // holds the preset id it was built from.
                 int bossId = int.Parse(DateFile.instance.GetActorDate(___mianEnemyId, 8, false)) == 1 ? ___mianEnemyId : int.Parse(DateFile.instance.GetActorDate(___mianEnemyId, 997, false));
-                int numym = int.Parse(array[0]);
-                numym+= bossId - 1991;
+                int eventId = int.Parse(outcome[0]) + bossId - 1991;
                 DateFile.instance.battleEndEvent = true;
-                DateFile.instance.SetEvent(new int[] { 0, bossId, numym, 0 }, true, true);
+                DateFile.instance.SetEvent(new int[] { 0, bossId, eventId, 0 }, true, true);
                 return false;
             }
             return true;
@@ -519,9 +518,9 @@ namespace Challenge
             {
                 if (Main.boss.Count > 0)
                 {
-                    int what = Main.boss[Random.Range(0, Main.boss.Count)];
-                    Main.boss.Remove(what);
-                    MassageWindow.instance.mianEventDate[2] = what;
+                    int eventId = Main.boss[Random.Range(0, Main.boss.Count)];
+                    Main.boss.Remove(eventId);
+                    MassageWindow.instance.mianEventDate[2] = eventId;
                     MassageWindow.instance.eventValue = new List<int>();
                 }
                 else
