@@ -584,18 +584,18 @@ namespace Challenge
             // Only the enemy's main combatant at index 0 can revive.
             if (!isActor && index == 0)
             {
-                int actorId2 = DateFile.instance.enemyBattlerIdDate[index];
-                if (int.Parse(DateFile.instance.GetActorDate(actorId2, 997, false)) == 1994)
+                int actorId = DateFile.instance.enemyBattlerIdDate[index];
+                if (int.Parse(DateFile.instance.GetActorDate(actorId, 997, false)) == 1994)
                 {
                     // Still above the loss threshold on HP or SP is what counts as dead here; each
                     // revival spends one niepancishu and clears injuries, poisons and damaged
                     // parts.
-                    bool flag = ActorMenu.instance.Hp(actorId2, true) >= ActorMenu.instance.MaxHp(actorId2) * StartBattle.instance.battleLoseTyp / 100;
-                    bool flag2 = ActorMenu.instance.Sp(actorId2, true) >= ActorMenu.instance.MaxSp(actorId2) * StartBattle.instance.battleLoseTyp / 100;
-                    if ((flag || flag2) && Main.niepancishu > 0)
+                    bool hpReached = ActorMenu.instance.Hp(actorId, true) >= ActorMenu.instance.MaxHp(actorId) * StartBattle.instance.battleLoseTyp / 100;
+                    bool spReached = ActorMenu.instance.Sp(actorId, true) >= ActorMenu.instance.MaxSp(actorId) * StartBattle.instance.battleLoseTyp / 100;
+                    if ((hpReached || spReached) && Main.niepancishu > 0)
                     {
                         Main.niepancishu--;
-                        DateFile.instance.battleActorsInjurys[actorId2].Clear();
+                        DateFile.instance.battleActorsInjurys[actorId].Clear();
                         typeof(BattleSystem).GetMethod("ShowBattleState", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase).Invoke(BattleSystem.instance, new object[] { 30000, false });
                         typeof(BattleSystem).GetMethod("ChangeActorSp", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase).Invoke(BattleSystem.instance, new object[]
                         {
@@ -624,7 +624,7 @@ namespace Challenge
                         for (int j = 0; j < 6; j++) {
                             // Subtracting int.MaxValue and clamping at 0 always sets each poison
                             // to 0.
-                            DateFile.instance.battleActorsPoisons[actorId2][j] = Mathf.Max(DateFile.instance.battleActorsPoisons[actorId2][j] - 2147483647, 0);
+                            DateFile.instance.battleActorsPoisons[actorId][j] = Mathf.Max(DateFile.instance.battleActorsPoisons[actorId][j] - int.MaxValue, 0);
                         }
                         typeof(BattleSystem).GetMethod("UpdateActorHpSpBar", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase).Invoke(BattleSystem.instance, new object[]
                         {
@@ -635,16 +635,16 @@ namespace Challenge
                         });
                         for (int k = 0; k < 7; k++)
                         {
-                            BattleSystem.instance.battlerDamagePart[actorId2][k] = 0;
-                            BattleSystem.instance.battlerQiDamagePart[actorId2][k] = 0;
+                            BattleSystem.instance.battlerDamagePart[actorId][k] = 0;
+                            BattleSystem.instance.battlerQiDamagePart[actorId][k] = 0;
                         }
                         typeof(BattleSystem).GetMethod("UpdateQiDamagePartIcon", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase).Invoke(BattleSystem.instance, new object[]
                         {
-                        actorId2
+                        actorId
                         });
                         typeof(BattleSystem).GetMethod("UpdateDamagePartIcon", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase).Invoke(BattleSystem.instance, new object[]
                         {
-                        actorId2
+                        actorId
                         });
                         __result = false;
                     }
