@@ -162,7 +162,7 @@ namespace Challenge
 
             if (injuryPower > 0)
             {
-                bool flag = true;
+                bool bodyInjury = true;
                 //以下肉伤判定由原版代码照搬修改而来
                 if (BattleSystem.instance.GetGongFaFEffect(30005, !isActor, attackerKey, 0))
                 {
@@ -186,15 +186,15 @@ namespace Challenge
                             num2++;
                         }
                     }
-                    // Ties never clear the flag; only a strictly higher count on the opposing side
+                    // Ties never clear bodyInjury; only a strictly higher count on the opposing side
                     // does.
                     if (isActor && num2 > num)
                     {
-                        flag = false;
+                        bodyInjury = false;
                     }
                     else if (!isActor && num > num2)
                     {
-                        flag = false;
+                        bodyInjury = false;
                     }
                 }
                 if (BattleSystem.instance.GetGongFaFEffect(40005, !isActor, attackerKey, 0))
@@ -221,25 +221,24 @@ namespace Challenge
                     }
                     if (isActor && num4 > num3)
                     {
-                        flag = false;
+                        bodyInjury = false;
                     }
                     else if (!isActor && num3 > num4)
                     {
-                        flag = false;
+                        bodyInjury = false;
                     }
                 }
                 // An index of -1 is treated as 0, so the restore only runs when the main combatant
                 // slot is in play.
                 int otherIndex = ((!isActor) ? ((BattleSystem.instance.otherEnemyIndex == -1) ? 0 : BattleSystem.instance.otherEnemyIndex) : ((BattleSystem.instance.otherActorIndex == -1) ? 0 : BattleSystem.instance.otherActorIndex));
-                if (otherIndex == 0 && flag)
+                if (otherIndex == 0 && bodyInjury)
                 {
                     // Both ratios are percent of the maximum; battleLoseTyp is the loss point, so
                     // with battleLoseTyp 50 and MaxHp 1000, Hp 300 gives 30 and Hp 500 reaches it.
-                    var targetHp = ActorMenu.instance.Hp(deferKey, true) * 100 / ActorMenu.instance.MaxHp(deferKey);
-                    var targetSp = ActorMenu.instance.Sp(deferKey, true) * 100 / ActorMenu.instance.MaxSp(deferKey);
-                    // When both HP and SP ratios are under the loss point nothing is restored; flag is
-                    // already true here, so only the ratio test can return early.
-                    if ((targetHp < StartBattle.instance.battleLoseTyp && targetSp < StartBattle.instance.battleLoseTyp) || !flag)
+                    var hpPercent = ActorMenu.instance.Hp(deferKey, true) * 100 / ActorMenu.instance.MaxHp(deferKey);
+                    var spPercent = ActorMenu.instance.Sp(deferKey, true) * 100 / ActorMenu.instance.MaxSp(deferKey);
+                    // When both HP and SP ratios are under the loss point nothing is restored.
+                    if (hpPercent < StartBattle.instance.battleLoseTyp && spPercent < StartBattle.instance.battleLoseTyp)
                     {
                         return;
                     }
@@ -252,10 +251,10 @@ namespace Challenge
                         // each call; a rename in BattleSystem makes GetMethod return null and
                         // Invoke throw.
                         System.Type type = typeof(BattleSystem);
-                        MethodInfo method = type.GetMethod("ChangeActorSp", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
-                        method.Invoke(BattleSystem.instance, new object[] { isActor, 3, -1 });
-                        MethodInfo method1 = type.GetMethod("GongFaFHeal", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
-                        method1.Invoke(BattleSystem.instance, new object[] { isActor, deferKey, -1, -1, -1 });
+                        MethodInfo changeActorSp = type.GetMethod("ChangeActorSp", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
+                        changeActorSp.Invoke(BattleSystem.instance, new object[] { isActor, 3, -1 });
+                        MethodInfo gongFaFHeal = type.GetMethod("GongFaFHeal", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
+                        gongFaFHeal.Invoke(BattleSystem.instance, new object[] { isActor, deferKey, -1, -1, -1 });
                     }
 
                 }
