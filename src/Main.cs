@@ -98,32 +98,32 @@ namespace Challenge
         /// </summary>
         public static void MakeNewActorItem(int actorId)
         {
-            Dictionary<int, int> dictionary = new Dictionary<int, int>();
+            Dictionary<int, int> items = new Dictionary<int, int>();
             string[] array = DateFile.instance.GetActorDate(actorId, 201, false).Split(new char[] {
                 '|'
             });
             for (int index = 0; index < array.Length; index++) {
                 int key = int.Parse(array[index].Split('&')[0]);
-                int num = int.Parse(array[index].Split('&')[1]);
-                if (key > 0 && num > 0) {
+                int count = int.Parse(array[index].Split('&')[1]);
+                if (key > 0 && count > 0) {
                     // Preset items whose column 6 is 0 are made as new instances; others are
                     // stored by preset id directly.
                     if (int.Parse(DateFile.instance.presetitemDate[key][6]) == 0) {
-                        dictionary.Add(DateFile.instance.MakeNewItem(key, 0, 0, 50, 20), num);
+                        items.Add(DateFile.instance.MakeNewItem(key, 0, 0, 50, 20), count);
                     }
                     else {
-                        dictionary.Add(key, num);
+                        items.Add(key, count);
                     }
                 }
             }
             // Add throws if the actor already has an item entry, so this must run once per freshly
             // made actor.
-            DateFile.instance.actorItemsDate.Add(actorId, dictionary);
+            DateFile.instance.actorItemsDate.Add(actorId, items);
             for (int i = 0; i < 12; i++) {
-                int num2 = int.Parse(DateFile.instance.GetActorDate(actorId, 301 + i, false));
-                if (num2 > 0) {
-                    int num3 = DateFile.instance.MakeNewItem(num2, 0, 0, 50, 20);
-                    DateFile.instance.actorsDate[actorId][301 + i] = num3.ToString();
+                int slotItemId = int.Parse(DateFile.instance.GetActorDate(actorId, 301 + i, false));
+                if (slotItemId > 0) {
+                    int itemId = DateFile.instance.MakeNewItem(slotItemId, 0, 0, 50, 20);
+                    DateFile.instance.actorsDate[actorId][301 + i] = itemId.ToString();
                     // Actors with base id 1993 get slots 304, 306 and 307 boosted by raising item
                     // fields 71 to 76 by 1000.
                     if (int.Parse(DateFile.instance.actorsDate[actorId][997]) == 1993) {
@@ -133,7 +133,7 @@ namespace Challenge
                             case 6:
                                 {
                                     for (int j = 0; j < 6; j++) {
-                                        DateFile.instance.ChangItemDate(num3, 71 + j, 1000, true);
+                                        DateFile.instance.ChangItemDate(itemId, 71 + j, 1000, true);
                                     }
 
                                     break;
@@ -312,9 +312,9 @@ namespace Challenge
             if (baseActorId <= 1999 && baseActorId >= 1991)
             {
                 System.Type type = typeof(DateFile);
-                MethodInfo method = type.GetMethod("GetNewActorId", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
-                MethodInfo method2 = type.GetMethod("DoActorMake", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
-                int num3 = int.Parse(method.Invoke(DateFile.instance, new object[] {0 }).ToString());
+                MethodInfo getNewActorId = type.GetMethod("GetNewActorId", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
+                MethodInfo doActorMake = type.GetMethod("DoActorMake", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.IgnoreCase);
+                int num3 = int.Parse(getNewActorId.Invoke(DateFile.instance, new object[] {0 }).ToString());
                 Main.Logger.Log("idok");
                 // Boss 1994 gets revivals equal to difficulty plus one, so enemyBorn 0 to 3 gives
                 // 1 to 4 revivals; this count is read by the BattlerIsDead patch.
@@ -329,7 +329,7 @@ namespace Challenge
                 // Scale factor grows with index and caps at 10; index 0 gives 1, index 4 gives 5,
                 // index 12 gives 10.
                 int num46 = Mathf.Min(index + 1, 10);
-                method2.Invoke(DateFile.instance, new object[]
+                doActorMake.Invoke(DateFile.instance, new object[]
                 {
                     baseActorId,
                     num3,
